@@ -1,0 +1,15 @@
+using System;
+using System.Runtime.CompilerServices;
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>
+    /// Compiler-recognised marker for unmanaged generic constraints, declared locally for this
+    /// target.
+    /// </summary>
+    internal sealed class IsUnmanagedAttribute : Attribute
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public IsUnmanagedAttribute() {}
+    }
+}
