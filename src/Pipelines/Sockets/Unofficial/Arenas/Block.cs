@@ -14,10 +14,32 @@ namespace Pipelines.Sockets.Unofficial.Arenas
         /// </summary>
         public IMemoryOwner<T> Allocation { [MethodImpl(MethodImplOptions.NoInlining)] private set; [MethodImpl(MethodImplOptions.NoInlining)] get; }
 
+        private MemoryHandle _pin;
+
+        /// <summary>
+        /// Take an allocation, pinned for the block's whole life.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Block(IMemoryOwner<T> allocation)
+        {
+            Allocation = allocation;
+            Memory = allocation.Memory;
+            _pin = Memory.Pin();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public unsafe MemoryHandle Pin(int elementIndex) => new MemoryHandle(Unsafe.Add<T>(_pin.Pointer, elementIndex), default, this);
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Unpin() { }
+
         /// <summary>
         /// Release the underlying allocation.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Dispose() => Allocation?.Dispose();        
+        public void Dispose()
+        {
+            _pin.Dispose();
+            Allocation?.Dispose();
+        }
     }
 }
