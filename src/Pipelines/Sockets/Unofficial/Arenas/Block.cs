@@ -12,7 +12,7 @@ namespace Pipelines.Sockets.Unofficial.Arenas
         /// <summary>
         /// Gets the underlying allocation.
         /// </summary>
-        public IMemoryOwner<T> Allocation { [MethodImpl(MethodImplOptions.NoInlining)] private set; [MethodImpl(MethodImplOptions.NoInlining)] get; }
+        public IMemoryOwner<T> Allocation { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
 
         private MemoryHandle _pin;
 
